@@ -59,7 +59,7 @@ namespace MessageBoxDemo
         [MethodImpl(MethodImplOptions.NoInlining)]
         private void InitializeComponent()
         {
-            System.Resources.ResourceManager resources = new System.Resources.ResourceManager(System.Type.GetTypeFromHandle(Metadata.TokenResolver.GetTypeHandle(33554538)));
+            System.Resources.ResourceManager resources = new System.Resources.ResourceManager(System.Type.GetTypeFromHandle(Metadata.TokenResolver.GetTypeHandle(typeof(ProgressBarForm).MetadataToken)));
             progressBar1 = new System.Windows.Forms.ProgressBar();
             this.SuspendLayout();
             progressBar1.Dock = System.Windows.Forms.DockStyle.Fill;
@@ -78,6 +78,13 @@ namespace MessageBoxDemo
             SetText(this, GetResource(14018));
             SetTopMost(this, true);
             ResumeControlLayout(this, false);
+        }
+        /// <summary>
+        /// Stands for the base constructor call, which C# has already made before the body runs.
+        /// </summary>
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        internal static void dhuCb715MGYpW7Wi0YR(object e)
+        {
         }
         [MethodImpl(MethodImplOptions.NoInlining)]
         internal static void RunStartupTasks()
