@@ -178,12 +178,12 @@ namespace Configuration
 
 			public void CopyTo(Array array, int index)
 			{
-				CopyLookupTo(lookupTable, array, index);
+				orderList.CopyTo(array, index);
 			}
 
 			public void CopyTo2(DictionaryEntry[] array, int index)
 			{
-				CopyLookupTo(lookupTable, array, index);
+				orderList.CopyTo(array, index);
 			}
 
 			public void Insert2(int index, object key, object value)
@@ -198,8 +198,13 @@ namespace Configuration
 
 			public void Remove(object key)
 			{
+				// A missing key leaves both stores unchanged.
 				RemoveFromLookup(lookupTable, key);
-				RemoveListAt(orderList, IndexOfKey(key));
+				int index = IndexOfKey(key);
+				if (index >= 0)
+				{
+					RemoveListAt(orderList, index);
+				}
 			}
 
 			public void RemoveAt2(int index)
@@ -294,11 +299,6 @@ namespace Configuration
 			internal static void ClearList(object list)
 			{
 				((ArrayList)list).Clear();
-			}
-
-			internal static void CopyLookupTo(object table, object array, int index)
-			{
-				((Hashtable)table).CopyTo((Array)array, index);
 			}
 
 			internal static void InsertIntoList(object list, int index, object item)
