@@ -345,8 +345,8 @@ namespace Configuration
 			}
 			catch
 			{
+				throw;
 			}
-			return new byte[1];
 		}
 	}
 }
