@@ -385,6 +385,11 @@ namespace Configuration
                 // exponent are filled and the other fields keep their default of null.
                 if (e)
                 {
+                    // A public-only key has no private components to export.
+                    if (object.ReferenceEquals(primeP, null))
+                    {
+                        throw new CryptographicException();
+                    }
                     result.P = primeP.GetBytes();
                     result.Q = (byte[])ToByteArray(primeQ);
                     result.DP = exponentP.GetBytes();
