@@ -188,7 +188,8 @@ namespace Configuration
                     }
                 }
 
-                if (comparison == CipherWorker.Sign.Negative)
+                // A reduced difference of zero stays zero rather than becoming the modulus.
+                if (comparison == CipherWorker.Sign.Negative && !EqualsUInt(difference, 0u))
                 {
                     difference = (CipherWorker.LargeInteger)SubtractObjects(modulus, difference);
                 }
@@ -205,12 +206,14 @@ namespace Configuration
                     return result;
                 }
 
-                CipherWorker.LargeInteger power = e;
+                // The base is reduced first, so an exponent of one still gives a result below the
+                // modulus.
+                CipherWorker.LargeInteger power = (CipherWorker.LargeInteger)ModuloObjects(e, modulus);
                 // Bit 0 is handled before the loop, so the loop starts at bit 1 and squares before
                 // it tests.
                 if (TestBit(o, 0))
                 {
-                    result = e;
+                    result = power;
                 }
 
                 // The bit length is read again on every pass, and o is never changed here.
