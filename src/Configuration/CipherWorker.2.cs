@@ -24,7 +24,10 @@ namespace Configuration
 				// result.
 				hashAlgorithm = SHA256.Create();
 			}
-			return hashAlgorithm.ComputeHash(bytes);
+			using (hashAlgorithm)
+			{
+				return hashAlgorithm.ComputeHash(bytes);
+			}
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
@@ -43,7 +46,10 @@ namespace Configuration
 			{
 				hashAlgorithm = SHA256.Create();
 			}
-			return hashAlgorithm.ComputeHash(array);
+			using (hashAlgorithm)
+			{
+				return hashAlgorithm.ComputeHash(array);
+			}
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
@@ -59,10 +65,13 @@ namespace Configuration
 			{
 				hashAlgorithm = SHA256.Create();
 			}
-			byte[] hash = hashAlgorithm.ComputeHash(bytes);
-			// BitConverter gives "AB-CD-..."; removing the dashes leaves 64 uppercase hex
-			// characters for a 32-byte hash.
-			return BitConverter.ToString(hash).Replace("-", string.Empty);
+			using (hashAlgorithm)
+			{
+				byte[] hash = hashAlgorithm.ComputeHash(bytes);
+				// BitConverter gives "AB-CD-..."; removing the dashes leaves 64 uppercase hex
+				// characters for a 32-byte hash.
+				return BitConverter.ToString(hash).Replace("-", string.Empty);
+			}
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
