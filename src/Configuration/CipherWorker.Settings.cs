@@ -511,8 +511,14 @@ namespace Configuration
                 // StreamWriter creates or overwrites the file and uses UTF-8 without a byte order
                 // mark.
                 StreamWriter writer = new StreamWriter(path);
-                WriteTo(writer);
-                CloseWriter(writer);
+                try
+                {
+                    WriteTo(writer);
+                }
+                finally
+                {
+                    CloseWriter(writer);
+                }
             }
             /// <summary>
             /// Reads the input line by line into pendingLines and sections. The reader is closed
@@ -527,44 +533,58 @@ namespace Configuration
                 bool inSection = false;
                 ConfigWriter section = null;
 
-                while (ReadNext(line))
+                try
                 {
-                    EntryKind kind = GetLineKind(line);
-                    switch (kind)
+                    while (ReadNext(line))
                     {
-                        case EntryKind.Comment:
-                        // A comment belongs to the section in effect. Before the first header, it
-                        // is kept as a raw leading line instead.
-                        if (inSection)
+                        EntryKind kind = GetLineKind(line);
+                        switch (kind)
                         {
-                            section.AddComment(line.GetComment());
-                        }
-                        else
-                        {
-                            pendingLines.Add(GetRawText(line));
-                        }
-                        break;
+                            case EntryKind.Comment:
+                            // A comment belongs to the section in effect. Before the first header, it
+                            // is kept as a raw leading line instead.
+                            if (inSection)
+                            {
+                                section.AddComment(line.GetComment());
+                            }
+                            else
+                            {
+                                pendingLines.Add(GetRawText(line));
+                            }
+                            break;
 
-                        case EntryKind.Key:
-                        AddSetting(section,GetLineName(line),line.GetValue(),line.GetComment());
-                        break;
+                            case EntryKind.Key:
+                            // A key before the first header has no section, so it is kept as a raw
+                            // leading line like a comment.
+                            if (inSection)
+                            {
+                                AddSetting(section,GetLineName(line),line.GetValue(),line.GetComment());
+                            }
+                            else
+                            {
+                                pendingLines.Add(GetRawText(line));
+                            }
+                            break;
 
-                        case EntryKind.Section:
-                        inSection = true;
-                        // A repeated header replaces the earlier section completely. Its previous
-                        // entries are lost, and the new section is appended at the end rather than
-                        // kept in its old position.
-                        if (FindSection(sections,GetLineName(line)) != null)
-                        {
-                            RemoveSection(sections,GetLineName(line));
+                            case EntryKind.Section:
+                            inSection = true;
+                            // A repeated header replaces the earlier section completely. Its previous
+                            // entries are lost, and the new section is appended at the end rather than
+                            // kept in its old position.
+                            if (FindSection(sections,GetLineName(line)) != null)
+                            {
+                                RemoveSection(sections,GetLineName(line));
+                            }
+                            section = new ConfigWriter((string)GetLineName(line),line.GetComment());
+                            AddSection(sections,section);
+                            break;
                         }
-                        section = new ConfigWriter((string)GetLineName(line),line.GetComment());
-                        AddSection(sections,section);
-                        break;
                     }
                 }
-
-                CloseReader(line);
+                finally
+                {
+                    CloseReader(line);
+                }
             }
 
             #endregion
