@@ -53,10 +53,16 @@ namespace Licensing
             {
                 // StreamWriter creates the file or overwrites an existing one at path.
                 StreamWriter writer = new StreamWriter(path);
-                WriteTo(writer);
-                // Closing the writer also flushes and releases the file. If WriteTo throws, this
-                // line is not reached.
-                CloseWriter(writer);
+                try
+                {
+                    WriteTo(writer);
+                }
+                finally
+                {
+                    // Closing the writer also flushes and releases the file, even when WriteTo
+                    // throws.
+                    CloseWriter(writer);
+                }
             }
 
             [MethodImpl(MethodImplOptions.NoInlining)]
@@ -130,8 +136,10 @@ namespace Licensing
                     {
                         case IniTokenKind.Value:
                             // Key/value tokens are attached to the most recent section node, so
-                            // their order within a section matches the input order.
-                            SetEntryDetails(node, GetSectionName(section), GetSectionBody(section), GetSectionValue(section));
+                            // their order within a section matches the input order. Before the
+                            // first header there is no node, and the token is passed over.
+                            if (inSection)
+                                SetEntryDetails(node, GetSectionName(section), GetSectionBody(section), GetSectionValue(section));
                             break;
                         case IniTokenKind.Section:
                             inSection = true;
