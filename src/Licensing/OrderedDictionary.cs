@@ -78,13 +78,6 @@ internal sealed partial class OrderedDictionary : IDictionary, ICollection, IEnu
 
 	[MethodImpl(MethodImplOptions.NoInlining)]
 	internal static void
-	CopyTableTo(object table, object array, int index)
-	{
-		((Hashtable)table).CopyTo((Array)array, index);
-	}
-
-	[MethodImpl(MethodImplOptions.NoInlining)]
-	internal static void
 	InsertIntoList(object list, int index, object item)
 	{
 		((ArrayList)list).Insert(index, item);
@@ -165,15 +158,14 @@ internal sealed partial class OrderedDictionary : IDictionary, ICollection, IEnu
 	[MethodImpl(MethodImplOptions.NoInlining)]
 	public void CopyTo(Array array, int index)
 	{
-        // This copies from the hash table, so entries arrive in hash order rather than insertion
-        // order.
-        CopyTableTo(lookupTable, array, index);
+        // This copies from the order list, so entries arrive in insertion order.
+        orderList.CopyTo(array, index);
 	}
 	
 	[MethodImpl(MethodImplOptions.NoInlining)]
 	public void CopyTo2(DictionaryEntry[] array, int index)
 	{
-        CopyTableTo(lookupTable, array, index);
+        orderList.CopyTo(array, index);
 	}
 
 	[MethodImpl(MethodImplOptions.NoInlining)]
