@@ -29,9 +29,6 @@ namespace MessageBoxDemo
         {
             // The startup tasks run before any control is built, on every construction.
             RunStartupTasks();
-            // This runs on the instance before InitializeComponent, so the progress bar and the
-            // other controls do not exist yet at this point.
-            dhuCb715MGYpW7Wi0YR(this);
             InitializeComponent();
         }
 
@@ -70,21 +67,14 @@ namespace MessageBoxDemo
             SetProgressValue(progressBar1, 65);
             SetAutoScaleBaseSize(this, new System.Drawing.Size(5, 13));
             SetClientSize(this, new System.Drawing.Size(123, 10));
-            ((System.Windows.Forms.Control.ControlCollection)GetControls(this)).Add((System.Windows.Forms.Control)progressBar1);
+            ((System.Windows.Forms.Control.ControlCollection)GetControls(this)).Add(progressBar1);
             SetFormBorderStyle(this, System.Windows.Forms.FormBorderStyle.FixedToolWindow);
-            SetIcon(this, (System.Drawing.Icon)resources.GetObject(Licensing2.AssemblyIntegrity.DecodeString(13968)));
+            SetIcon(this, resources.GetObject(Licensing2.AssemblyIntegrity.DecodeString(13968)));
             SetFormName(this, GetResource(13992));
             SetStartPosition(this, System.Windows.Forms.FormStartPosition.CenterScreen);
             SetText(this, GetResource(14018));
             SetTopMost(this, true);
             ResumeControlLayout(this, false);
-        }
-        /// <summary>
-        /// Stands for the base constructor call, which C# has already made before the body runs.
-        /// </summary>
-        [MethodImpl(MethodImplOptions.NoInlining)]
-        internal static void dhuCb715MGYpW7Wi0YR(object e)
-        {
         }
         [MethodImpl(MethodImplOptions.NoInlining)]
         internal static void RunStartupTasks()
@@ -92,19 +82,19 @@ namespace MessageBoxDemo
             Bootstrap.Launcher.DoNothing();
         }
         [MethodImpl(MethodImplOptions.NoInlining)]
-        internal static object GetResource(int e)
+        internal static object GetResource(int id)
         {
-            return Licensing2.AssemblyIntegrity.DecodeString(e);
+            return Licensing2.AssemblyIntegrity.DecodeString(id);
         }
         [MethodImpl(MethodImplOptions.NoInlining)]
-        internal static void SetProgressBarName(object e, object o)
+        internal static void SetProgressBarName(object control, object name)
         {
-            ((System.Windows.Forms.Control)e).Name = (string)o;
+            ((System.Windows.Forms.Control)control).Name = (string)name;
         }
         [MethodImpl(MethodImplOptions.NoInlining)]
-        internal static void SetTabIndex(object e, int o)
+        internal static void SetTabIndex(object control, int value)
         {
-            ((System.Windows.Forms.Control)e).TabIndex = o;
+            ((System.Windows.Forms.Control)control).TabIndex = value;
         }
         /// <summary>
         /// Assigning Value runs ProgressBar's range check, so with the default Minimum of 0 and
@@ -112,67 +102,67 @@ namespace MessageBoxDemo
         /// ArgumentOutOfRangeException.
         /// </summary>
         [MethodImpl(MethodImplOptions.NoInlining)]
-        internal static void SetProgressValue(object e, int o)
+        internal static void SetProgressValue(object bar, int value)
         {
-            ((System.Windows.Forms.ProgressBar)e).Value = o;
+            ((System.Windows.Forms.ProgressBar)bar).Value = value;
         }
         [MethodImpl(MethodImplOptions.NoInlining)]
-        internal static void SetAutoScaleBaseSize(object e, System.Drawing.Size o)
+        internal static void SetAutoScaleBaseSize(object form, System.Drawing.Size value)
         {
-            ((System.Windows.Forms.Form)e).AutoScaleBaseSize = o;
+            ((System.Windows.Forms.Form)form).AutoScaleBaseSize = value;
         }
         [MethodImpl(MethodImplOptions.NoInlining)]
-        internal static void SetClientSize(object e, System.Drawing.Size o)
+        internal static void SetClientSize(object form, System.Drawing.Size value)
         {
-            ((System.Windows.Forms.Form)e).ClientSize = o;
+            ((System.Windows.Forms.Form)form).ClientSize = value;
         }
         /// <summary>
         /// The collection is returned as object, so the caller casts it back to
         /// Control.ControlCollection.
         /// </summary>
         [MethodImpl(MethodImplOptions.NoInlining)]
-        internal static object GetControls(object e)
+        internal static object GetControls(object control)
         {
-            return ((System.Windows.Forms.Control)e).Controls;
+            return ((System.Windows.Forms.Control)control).Controls;
         }
         [MethodImpl(MethodImplOptions.NoInlining)]
-        internal static void SetFormBorderStyle(object e, System.Windows.Forms.FormBorderStyle o)
+        internal static void SetFormBorderStyle(object form, System.Windows.Forms.FormBorderStyle value)
         {
-            ((System.Windows.Forms.Form)e).FormBorderStyle = o;
+            ((System.Windows.Forms.Form)form).FormBorderStyle = value;
         }
         [MethodImpl(MethodImplOptions.NoInlining)]
-        internal static void SetIcon(object e, object o)
+        internal static void SetIcon(object form, object icon)
         {
-            ((System.Windows.Forms.Form)e).Icon = (System.Drawing.Icon)o;
+            ((System.Windows.Forms.Form)form).Icon = (System.Drawing.Icon)icon;
         }
         [MethodImpl(MethodImplOptions.NoInlining)]
-        internal static void SetFormName(object e, object o)
+        internal static void SetFormName(object control, object name)
         {
-            ((System.Windows.Forms.Control)e).Name = (string)o;
+            ((System.Windows.Forms.Control)control).Name = (string)name;
         }
         [MethodImpl(MethodImplOptions.NoInlining)]
-        internal static void SetStartPosition(object e, System.Windows.Forms.FormStartPosition o)
+        internal static void SetStartPosition(object form, System.Windows.Forms.FormStartPosition value)
         {
-            ((System.Windows.Forms.Form)e).StartPosition = o;
+            ((System.Windows.Forms.Form)form).StartPosition = value;
         }
         [MethodImpl(MethodImplOptions.NoInlining)]
-        internal static void SetText(object e, object o)
+        internal static void SetText(object control, object text)
         {
-            ((System.Windows.Forms.Control)e).Text = (string)o;
+            ((System.Windows.Forms.Control)control).Text = (string)text;
         }
         [MethodImpl(MethodImplOptions.NoInlining)]
-        internal static void SetTopMost(object e, bool o)
+        internal static void SetTopMost(object form, bool value)
         {
-            ((System.Windows.Forms.Form)e).TopMost = o;
+            ((System.Windows.Forms.Form)form).TopMost = value;
         }
         /// <summary>
         /// Passing false applies the pending layout without forcing an immediate layout pass, which
         /// ends the SuspendLayout begun at the start of InitializeComponent.
         /// </summary>
         [MethodImpl(MethodImplOptions.NoInlining)]
-        internal static void ResumeControlLayout(object e, bool o)
+        internal static void ResumeControlLayout(object control, bool performLayout)
         {
-            ((System.Windows.Forms.Control)e).ResumeLayout(o);
+            ((System.Windows.Forms.Control)control).ResumeLayout(performLayout);
         }
         [MethodImpl(MethodImplOptions.NoInlining)]
         internal static void RunStaticInit()
