@@ -67,35 +67,35 @@ namespace Configuration
 		[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
 		public CipherWorker()
 		{
-			k1eFBsCR2QCuB9rk52h();
-			encryptKey = (string)QprnDpCrNETfsMuLH6c(494);
-			encryptIv = (string)QprnDpCrNETfsMuLH6c(562);
-			decryptKey = (string)QprnDpCrNETfsMuLH6c(598);
-			decryptIv = (string)QprnDpCrNETfsMuLH6c(666);
+			RunLauncher();
+			encryptKey = (string)ResolveString(494);
+			encryptIv = (string)ResolveString(562);
+			decryptKey = (string)ResolveString(598);
+			decryptIv = (string)ResolveString(666);
 		}
 
 		[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-		public byte[] LoadDecryptedFile(string path, bool useDecryptKeys)
+		public byte[] EncryptFile(string path, bool useDecryptKeys)
 		{
 			System.IO.FileStream fileStream = new System.IO.FileStream(path, System.IO.FileMode.Open, System.IO.FileAccess.Read, System.IO.FileShare.Read);
-			byte[] buffer = new byte[AZ0WrPJfd1OOWyCITvF(fileStream)];
-			JrjBeDJgLq1SvbN5GqS(fileStream, buffer, 0, buffer.Length);
+			byte[] buffer = new byte[GetStreamLength(fileStream)];
+			ReadStream(fileStream, buffer, 0, buffer.Length);
 			System.IO.MemoryStream memoryStream = new System.IO.MemoryStream();
 			memoryStream.Write(buffer, 0, buffer.Length);
-			vVYnVkJsAUGqlLe9Yba(fileStream);
+			CloseStream(fileStream);
 			return EncryptMemoryStream(memoryStream, useDecryptKeys);
 		}
 
 		[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-		public void ExtractResourceToFile(string content, string targetPath)
+		public void SaveProtectedFile(string content, string targetPath)
 		{
-			byte[] contentBytes = (byte[])gM4GEkJctGQlXWULLAC(NXovt5JXZRcHxGRlQRt(), content);
+			byte[] contentBytes = (byte[])EncodeText(GetUnicodeEncoding(), content);
 			System.IO.MemoryStream memoryStream = new System.IO.MemoryStream();
-			L6967TJCJek5wrLBw3A(memoryStream, contentBytes, 0, contentBytes.Length);
+			WriteStream(memoryStream, contentBytes, 0, contentBytes.Length);
 			byte[] encrypted = EncryptMemoryStream(memoryStream, true);
-			System.IO.Directory.CreateDirectory((string)u32ZbJJJ0WbUM2QBNxK(targetPath));
+			System.IO.Directory.CreateDirectory((string)GetDirectory(targetPath));
 			System.IO.FileStream fileStream = new System.IO.FileStream(targetPath, System.IO.FileMode.Create, System.IO.FileAccess.ReadWrite);
-			L6967TJCJek5wrLBw3A(fileStream, encrypted, 0, encrypted.Length);
+			WriteStream(fileStream, encrypted, 0, encrypted.Length);
 			fileStream.Close();
 		}
 
@@ -104,21 +104,21 @@ namespace Configuration
 		{
 			System.IO.FileStream fileStream = new System.IO.FileStream(path, System.IO.FileMode.Open, System.IO.FileAccess.Read);
 			byte[] buffer = new byte[fileStream.Length];
-			JrjBeDJgLq1SvbN5GqS(fileStream, buffer, 0, buffer.Length);
-			vVYnVkJsAUGqlLe9Yba(fileStream);
+			ReadStream(fileStream, buffer, 0, buffer.Length);
+			CloseStream(fileStream);
 			System.IO.MemoryStream memoryStream = new System.IO.MemoryStream();
-			L6967TJCJek5wrLBw3A(memoryStream, buffer, 0, buffer.Length);
+			WriteStream(memoryStream, buffer, 0, buffer.Length);
 			byte[] decrypted = DecryptMemoryStream(memoryStream, true);
-			return ((Encoding)NXovt5JXZRcHxGRlQRt()).GetString(decrypted, 0, decrypted.Length);
+			return ((Encoding)GetUnicodeEncoding()).GetString(decrypted, 0, decrypted.Length);
 		}
 
 		[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
 		public byte[] DecryptFileWithKey(string path, byte[] key)
 		{
 			System.IO.FileStream fileStream = new System.IO.FileStream(path, System.IO.FileMode.Open, System.IO.FileAccess.Read, System.IO.FileShare.Read);
-			byte[] buffer = new byte[AZ0WrPJfd1OOWyCITvF(fileStream)];
-			JrjBeDJgLq1SvbN5GqS(fileStream, buffer, 0, buffer.Length);
-			vVYnVkJsAUGqlLe9Yba(fileStream);
+			byte[] buffer = new byte[GetStreamLength(fileStream)];
+			ReadStream(fileStream, buffer, 0, buffer.Length);
+			CloseStream(fileStream);
 			return EncryptBytes(buffer, key);
 		}
 		[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
@@ -137,31 +137,31 @@ namespace Configuration
 				byte[] keyBytes = new byte[keyText.Length];
 				for (int i = 0; i < keyText.Length; i++)
 				{
-					keyBytes[i] = Convert.ToByte(yDHdC0JdIgQIpvF2U7g(keyText, i));
+					keyBytes[i] = Convert.ToByte(CharAt(keyText, i));
 				}
-				byte[] ivBytes = new byte[bGItISJNJUbbUQEqPYm(ivText)];
-				for (int i = 0; i < bGItISJNJUbbUQEqPYm(ivText); i++)
+				byte[] ivBytes = new byte[GetTextLength(ivText)];
+				for (int i = 0; i < GetTextLength(ivText); i++)
 				{
-					ivBytes[i] = g9aO2TJt9Fm910JxNa5(yDHdC0JdIgQIpvF2U7g(ivText, i));
+					ivBytes[i] = CharToByte(CharAt(ivText, i));
 				}
 				SymmetricAlgorithm symmetricAlgorithm = Licensing2.AssemblyIntegrity.CreateAesProvider();
-				LTuUKlJPmTNJcY4WBWn(symmetricAlgorithm, CipherMode.CBC);
-				ICryptoTransform transform = (ICryptoTransform)MKF8FEJV1qnQTPtW9Im(symmetricAlgorithm, keyBytes, ivBytes);
+				SetCipherMode(symmetricAlgorithm, CipherMode.CBC);
+				ICryptoTransform transform = (ICryptoTransform)CreateEncryptor(symmetricAlgorithm, keyBytes, ivBytes);
 				System.IO.MemoryStream memoryStream = new System.IO.MemoryStream();
 				System.Security.Cryptography.CryptoStream cryptoStream = new System.Security.Cryptography.CryptoStream(memoryStream, transform, CryptoStreamMode.Write);
-				byte[] buffer = (byte[])TEIcxjJHAM03YQAdJDy(source);
+				byte[] buffer = (byte[])StreamToArray(source);
 				cryptoStream.Write(buffer, 0, buffer.Length);
-				drthnRJD5rE4ZRZDnjk(cryptoStream);
-				byte[] result = (byte[])TEIcxjJHAM03YQAdJDy(memoryStream);
-				vVYnVkJsAUGqlLe9Yba(memoryStream);
-				vVYnVkJsAUGqlLe9Yba(cryptoStream);
+				FlushFinalBlock(cryptoStream);
+				byte[] result = (byte[])StreamToArray(memoryStream);
+				CloseStream(memoryStream);
+				CloseStream(cryptoStream);
 				return result;
 			}
 			catch (Exception ex)
 			{
 				try
 				{
-					MessageBox.Show((string)V4l4tnJ1DNZM2J60QFv(QprnDpCrNETfsMuLH6c(702), step.ToString(), QprnDpCrNETfsMuLH6c(320), ex.ToString()));
+					MessageBox.Show((string)ConcatFour(ResolveString(702), step.ToString(), ResolveString(320), ex.ToString()));
 				}
 				catch
 				{
@@ -176,26 +176,23 @@ namespace Configuration
 			int step = 0;
 			try
 			{
-				byte[] ivBytes = iv;
-				byte[] keyBytes = key;
-				SymmetricAlgorithm symmetricAlgorithm = (SymmetricAlgorithm)NGcwqYJGHdd0fsatrej();
-				LTuUKlJPmTNJcY4WBWn(symmetricAlgorithm, CipherMode.CBC);
-				ICryptoTransform transform = (ICryptoTransform)MKF8FEJV1qnQTPtW9Im(symmetricAlgorithm, keyBytes, ivBytes);
+				SymmetricAlgorithm symmetricAlgorithm = (SymmetricAlgorithm)CreateAes();
+				SetCipherMode(symmetricAlgorithm, CipherMode.CBC);
+				ICryptoTransform transform = (ICryptoTransform)CreateEncryptor(symmetricAlgorithm, key, iv);
 				System.IO.MemoryStream memoryStream = new System.IO.MemoryStream();
 				System.Security.Cryptography.CryptoStream cryptoStream = new System.Security.Cryptography.CryptoStream(memoryStream, transform, CryptoStreamMode.Write);
-				byte[] array = data;
-				cryptoStream.Write(array, 0, array.Length);
-				drthnRJD5rE4ZRZDnjk(cryptoStream);
-				byte[] result = (byte[])TEIcxjJHAM03YQAdJDy(memoryStream);
-				vVYnVkJsAUGqlLe9Yba(memoryStream);
-				vVYnVkJsAUGqlLe9Yba(cryptoStream);
+				cryptoStream.Write(data, 0, data.Length);
+				FlushFinalBlock(cryptoStream);
+				byte[] result = (byte[])StreamToArray(memoryStream);
+				CloseStream(memoryStream);
+				CloseStream(cryptoStream);
 				return result;
 			}
 			catch (Exception ex)
 			{
 				try
 				{
-					TAQGtQJ6HxC6Hls10u9((string)QprnDpCrNETfsMuLH6c(702) + step.ToString() + (string)QprnDpCrNETfsMuLH6c(320) + ex.ToString());
+					ShowMessage((string)ResolveString(702) + step.ToString() + (string)ResolveString(320) + ex.ToString());
 				}
 				catch
 				{
@@ -217,34 +214,33 @@ namespace Configuration
 					keyText = decryptKey;
 					ivText = decryptIv;
 				}
-				byte[] keyBytes = new byte[bGItISJNJUbbUQEqPYm(keyText)];
+				byte[] keyBytes = new byte[GetTextLength(keyText)];
 				for (int i = 0; i < keyText.Length; i++)
 				{
-					keyBytes[i] = g9aO2TJt9Fm910JxNa5(yDHdC0JdIgQIpvF2U7g(keyText, i));
+					keyBytes[i] = CharToByte(CharAt(keyText, i));
 				}
-				byte[] ivBytes = new byte[bGItISJNJUbbUQEqPYm(ivText)];
+				byte[] ivBytes = new byte[GetTextLength(ivText)];
 				for (int i = 0; i < ivText.Length; i++)
 				{
-					ivBytes[i] = Convert.ToByte(yDHdC0JdIgQIpvF2U7g(ivText, i));
+					ivBytes[i] = Convert.ToByte(CharAt(ivText, i));
 				}
-				SymmetricAlgorithm symmetricAlgorithm = (SymmetricAlgorithm)NGcwqYJGHdd0fsatrej();
+				SymmetricAlgorithm symmetricAlgorithm = (SymmetricAlgorithm)CreateAes();
 				symmetricAlgorithm.Mode = CipherMode.CBC;
-				ICryptoTransform transform = (ICryptoTransform)MKF8FEJV1qnQTPtW9Im(symmetricAlgorithm, keyBytes, ivBytes);
+				ICryptoTransform transform = (ICryptoTransform)CreateEncryptor(symmetricAlgorithm, keyBytes, ivBytes);
 				System.IO.MemoryStream memoryStream = new System.IO.MemoryStream();
 				System.Security.Cryptography.CryptoStream cryptoStream = new System.Security.Cryptography.CryptoStream(memoryStream, transform, CryptoStreamMode.Write);
-				byte[] buffer = data;
-				L6967TJCJek5wrLBw3A(cryptoStream, buffer, 0, buffer.Length);
-				drthnRJD5rE4ZRZDnjk(cryptoStream);
-				byte[] result = (byte[])TEIcxjJHAM03YQAdJDy(memoryStream);
+				WriteStream(cryptoStream, data, 0, data.Length);
+				FlushFinalBlock(cryptoStream);
+				byte[] result = (byte[])StreamToArray(memoryStream);
 				memoryStream.Close();
-				vVYnVkJsAUGqlLe9Yba(cryptoStream);
+				CloseStream(cryptoStream);
 				return result;
 			}
 			catch (Exception ex)
 			{
 				try
 				{
-					MessageBox.Show((string)QprnDpCrNETfsMuLH6c(702) + step.ToString() + (string)QprnDpCrNETfsMuLH6c(320) + ex.ToString());
+					MessageBox.Show((string)ResolveString(702) + step.ToString() + (string)ResolveString(320) + ex.ToString());
 				}
 				catch
 				{
@@ -264,22 +260,21 @@ namespace Configuration
 				{
 					ivText = decryptIv;
 				}
-				byte[] keyBytes = key;
-				byte[] ivBytes = new byte[bGItISJNJUbbUQEqPYm(ivText)];
+				byte[] ivBytes = new byte[GetTextLength(ivText)];
 				for (int i = 0; i < ivText.Length; i++)
 				{
-					ivBytes[i] = g9aO2TJt9Fm910JxNa5(yDHdC0JdIgQIpvF2U7g(ivText, i));
+					ivBytes[i] = CharToByte(CharAt(ivText, i));
 				}
 				SymmetricAlgorithm symmetricAlgorithm = Licensing2.AssemblyIntegrity.CreateAesProvider();
-				LTuUKlJPmTNJcY4WBWn(symmetricAlgorithm, CipherMode.CBC);
-				ICryptoTransform transform = (ICryptoTransform)MKF8FEJV1qnQTPtW9Im(symmetricAlgorithm, keyBytes, ivBytes);
+				SetCipherMode(symmetricAlgorithm, CipherMode.CBC);
+				ICryptoTransform transform = (ICryptoTransform)CreateEncryptor(symmetricAlgorithm, key, ivBytes);
 				System.IO.MemoryStream memoryStream = new System.IO.MemoryStream();
 				System.Security.Cryptography.CryptoStream cryptoStream = new System.Security.Cryptography.CryptoStream(memoryStream, transform, CryptoStreamMode.Write);
-				byte[] buffer = (byte[])TEIcxjJHAM03YQAdJDy(source);
-				L6967TJCJek5wrLBw3A(cryptoStream, buffer, 0, buffer.Length);
+				byte[] buffer = (byte[])StreamToArray(source);
+				WriteStream(cryptoStream, buffer, 0, buffer.Length);
 				cryptoStream.FlushFinalBlock();
-				byte[] result = (byte[])TEIcxjJHAM03YQAdJDy(memoryStream);
-				vVYnVkJsAUGqlLe9Yba(memoryStream);
+				byte[] result = (byte[])StreamToArray(memoryStream);
+				CloseStream(memoryStream);
 				cryptoStream.Close();
 				return result;
 			}
@@ -287,7 +282,7 @@ namespace Configuration
 			{
 				try
 				{
-					TAQGtQJ6HxC6Hls10u9((string)QprnDpCrNETfsMuLH6c(702) + step.ToString() + (string)QprnDpCrNETfsMuLH6c(320) + ex.ToString());
+					ShowMessage((string)ResolveString(702) + step.ToString() + (string)ResolveString(320) + ex.ToString());
 				}
 				catch
 				{
@@ -300,11 +295,11 @@ namespace Configuration
 		public byte[] ReadEncryptedFile(string path, bool useDecryptKeys)
 		{
 			System.IO.FileStream fileStream = new System.IO.FileStream(path, System.IO.FileMode.Open, System.IO.FileAccess.Read, System.IO.FileShare.Read);
-			byte[] buffer = new byte[AZ0WrPJfd1OOWyCITvF(fileStream)];
+			byte[] buffer = new byte[GetStreamLength(fileStream)];
 			fileStream.Read(buffer, 0, buffer.Length);
 			System.IO.MemoryStream memoryStream = new System.IO.MemoryStream();
-			L6967TJCJek5wrLBw3A(memoryStream, buffer, 0, buffer.Length);
-			vVYnVkJsAUGqlLe9Yba(fileStream);
+			WriteStream(memoryStream, buffer, 0, buffer.Length);
+			CloseStream(fileStream);
 			return DecryptMemoryStream(memoryStream, useDecryptKeys);
 		}
 
@@ -320,27 +315,27 @@ namespace Configuration
 					keyText = decryptKey;
 					ivText = decryptIv;
 				}
-				byte[] keyBytes = new byte[bGItISJNJUbbUQEqPYm(keyText)];
+				byte[] keyBytes = new byte[GetTextLength(keyText)];
 				for (int i = 0; i < keyText.Length; i++)
 				{
-					keyBytes[i] = g9aO2TJt9Fm910JxNa5(yDHdC0JdIgQIpvF2U7g(keyText, i));
+					keyBytes[i] = CharToByte(CharAt(keyText, i));
 				}
-				byte[] array = new byte[ivText.Length];
-				for (int i = 0; i < bGItISJNJUbbUQEqPYm(ivText); i++)
+				byte[] ivBytes = new byte[ivText.Length];
+				for (int i = 0; i < GetTextLength(ivText); i++)
 				{
-					array[i] = g9aO2TJt9Fm910JxNa5(yDHdC0JdIgQIpvF2U7g(ivText, i));
+					ivBytes[i] = CharToByte(CharAt(ivText, i));
 				}
-				SymmetricAlgorithm symmetricAlgorithm = (SymmetricAlgorithm)NGcwqYJGHdd0fsatrej();
+				SymmetricAlgorithm symmetricAlgorithm = (SymmetricAlgorithm)CreateAes();
 				symmetricAlgorithm.Mode = CipherMode.CBC;
-				ICryptoTransform transform = (ICryptoTransform)dkZoGjJ7gGl3blKv2D7(symmetricAlgorithm, keyBytes, array);
+				ICryptoTransform transform = (ICryptoTransform)CreateDecryptor(symmetricAlgorithm, keyBytes, ivBytes);
 				System.IO.MemoryStream memoryStream = new System.IO.MemoryStream();
 				CryptoStream cryptoStream = new CryptoStream(memoryStream, transform, CryptoStreamMode.Write);
 				byte[] buffer = source.ToArray();
 				cryptoStream.Write(buffer, 0, buffer.Length);
 				cryptoStream.FlushFinalBlock();
-				byte[] result = (byte[])TEIcxjJHAM03YQAdJDy(memoryStream);
-				vVYnVkJsAUGqlLe9Yba(memoryStream);
-				vVYnVkJsAUGqlLe9Yba(cryptoStream);
+				byte[] result = (byte[])StreamToArray(memoryStream);
+				CloseStream(memoryStream);
+				CloseStream(cryptoStream);
 				return result;
 			}
 			catch
