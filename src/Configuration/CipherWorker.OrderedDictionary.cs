@@ -35,7 +35,7 @@ namespace Configuration
 
 			internal static void InitializeCallers()
 			{
-				RuntimeBootstrap.ResourceLoader.EnsureHandlerRegistered();
+				Bootstrap.Resources.ResourceLoader.EnsureHandlerRegistered();
 			}
 		}
 
@@ -181,12 +181,12 @@ namespace Configuration
 				orderList.CopyTo(array, index);
 			}
 
-			public void CopyTo2(DictionaryEntry[] array, int index)
+			public void CopyTo(DictionaryEntry[] array, int index)
 			{
 				orderList.CopyTo(array, index);
 			}
 
-			public void Insert2(int index, object key, object value)
+			public void Insert(int index, object key, object value)
 			{
 				if (index > Count)
 				{
@@ -207,7 +207,7 @@ namespace Configuration
 				}
 			}
 
-			public void RemoveAt2(int index)
+			public void RemoveAt(int index)
 			{
 				if (index >= Count)
 				{
@@ -219,7 +219,7 @@ namespace Configuration
 				RemoveListAt(orderList, index);
 			}
 
-			public IEnumerator GetEnumerator2()
+			public IEnumerator GetEnumerator()
 			{
 				return new CipherWorker.OrderedDictionaryEnumerator(orderList);
 			}
@@ -253,7 +253,7 @@ namespace Configuration
 
 			internal static object GetResourceString(int id)
 			{
-				return ResourceLookup.AssemblyIntegrity.DecodeString(id);
+				return Licensing2.AssemblyIntegrity.DecodeString(id);
 			}
 
 			internal static object GetEntryAt(object list, int index)
