@@ -25,7 +25,7 @@ namespace Licensing
             [MethodImpl(MethodImplOptions.NoInlining)]
             public CipherStream()
             {
-                Bootstrap.RuntimeInitializer.Run();
+                Bootstrap.Launcher.DoNothing();
                 entries = new ConfigDocument();
                 lines = new ArrayList();
             }
@@ -33,7 +33,7 @@ namespace Licensing
             [MethodImpl(MethodImplOptions.NoInlining)]
             static CipherStream()
             {
-                ConfigLoader.Bootstrap.Run();
+                Bootstrap.Resources.ResourceLoader.EnsureHandlerRegistered();
             }
             #endregion
 
@@ -195,7 +195,7 @@ namespace Licensing
             [MethodImpl(MethodImplOptions.NoInlining)]
             internal static void Initialize()
             {
-                Bootstrap.RuntimeInitializer.Run();
+                Bootstrap.Launcher.DoNothing();
             }
 
             [MethodImpl(MethodImplOptions.NoInlining)]
@@ -445,7 +445,7 @@ namespace Licensing
                 : base()
             {
                 EnsureInitialized();
-                source = StringTable.StringTable.Get(2802);
+                source = Licensing2.AssemblyIntegrity.DecodeString(2802);
             }
 
             [MethodImpl(MethodImplOptions.NoInlining)]

@@ -48,13 +48,13 @@ namespace Licensing
 			{
 				get
 				{
-					return ((DictionaryEntry)GetListItem(entries, index)).Value;
+					return ((DictionaryEntry)GetEntryAt(entries, index)).Value;
 				}
 				set
 				{
 					if (index < 0 || index >= Count)
 					{
-						throw new ArgumentOutOfRangeException((string)GetString(3416));
+						throw new ArgumentOutOfRangeException((string)GetResourceString(3416));
 					}
 					// Reads the key straight from the list after the bounds check, so the list and
 					// the table are updated with the same key and stay in step.
@@ -70,13 +70,13 @@ namespace Licensing
 			{
 				get
 				{
-					return GetTableItem(table, key);
+					return GetTableValue(table, key);
 				}
 				set
 				{
 					if (table.Contains(key))
 					{
-						SetTableItem(table, key, value);
+						SetTableValue(table, key, value);
 						// IndexOfKey walks the list, so replacing an existing key costs time in
 						// proportion to Count, but the key keeps its original position.
 						SetListItem(entries, IndexOfKey(key), new DictionaryEntry(key, value));
@@ -97,7 +97,7 @@ namespace Licensing
 					ArrayList keys = new ArrayList();
 					for (int i = 0; i < GetListCount(entries); i++)
 					{
-						AddToList(keys, ((DictionaryEntry)GetListItem(entries, i)).Key);
+						AddToList(keys, ((DictionaryEntry)GetEntryAt(entries, i)).Key);
 					}
 					return keys;
 				}
@@ -110,11 +110,11 @@ namespace Licensing
 			{
 				get
 				{
-					return FiKGlxNeNU;
+					return commentDelimiter;
 				}
 				set
 				{
-					FiKGlxNeNU = value;
+					commentDelimiter = value;
 				}
 			}
 
@@ -122,11 +122,11 @@ namespace Licensing
 			{
 				get
 				{
-					return lnTGwh9Uvr;
+					return assignDelimiter;
 				}
 				set
 				{
-					lnTGwh9Uvr = value;
+					assignDelimiter = value;
 				}
 			}
 
@@ -134,40 +134,40 @@ namespace Licensing
 			{
 				get
 				{
-					return N3EGxuksZM;
+					return baseStream;
 				}
 			}
 
 			public IndentingWriter(TextWriter writer)
 			{
-				FiKGlxNeNU = ';';
-				lnTGwh9Uvr = '=';
-				YyNGUAFnTA = LookupString(3284);
-				WT8G3QokdN = new System.Text.StringBuilder();
-				tC2GsR7rMk = writer;
+				commentDelimiter = ';';
+				assignDelimiter = '=';
+				newLine = LookupString(3284);
+				indent = new System.Text.StringBuilder();
+				this.writer = writer;
 				// BaseStream is only known when the writer is a StreamWriter; for any other
 				// TextWriter it stays null and Dispose closes only the writer.
 				StreamWriter streamWriter = writer as StreamWriter;
 				if (streamWriter != null)
 				{
-					N3EGxuksZM = streamWriter.BaseStream;
+					baseStream = streamWriter.BaseStream;
 				}
 			}
 
 			public void Close()
 			{
-				tC2GsR7rMk.Close();
-				wK5GbKE68v = WriterState.Closed;
+				writer.Close();
+				state = WriterState.Closed;
 			}
 
 			public void Flush()
 			{
-				tC2GsR7rMk.Flush();
+				writer.Flush();
 			}
 
 			public override string ToString()
 			{
-				return tC2GsR7rMk.ToString();
+				return writer.ToString();
 			}
 
 			public void WriteSection(string name)
@@ -175,27 +175,27 @@ namespace Licensing
 				EnsureNotClosed();
 				// Starting a section is what allows key and value lines; before this the state is
 				// Start or Preamble and EnsureInSection throws.
-				wK5GbKE68v = WriterState.Section;
+				state = WriterState.Section;
 				WriteLine(LookupString(3292) + name + LookupString(3298));
 			}
 
 			public void WriteSection(string name, string comment)
 			{
 				EnsureNotClosed();
-				wK5GbKE68v = WriterState.Section;
+				state = WriterState.Section;
 				WriteLine(LookupString(3292) + name + LookupString(3298) + FormatComment(comment));
 			}
 
 			public void WriteKeyValue(string key, string value)
 			{
 				EnsureInSection();
-				WriteLine(key + LookupString(320) + lnTGwh9Uvr + LookupString(320) + FormatValue(value));
+				WriteLine(key + LookupString(320) + assignDelimiter + LookupString(320) + FormatValue(value));
 			}
 
 			public void WriteKeyValue(string key, string value, string comment)
 			{
 				EnsureInSection();
-				WriteLine(key + LookupString(320) + lnTGwh9Uvr + LookupString(320) + FormatValue(value) + FormatComment(comment));
+				WriteLine(key + LookupString(320) + assignDelimiter + LookupString(320) + FormatValue(value) + FormatComment(comment));
 			}
 
 			public void WriteBlankLine()
@@ -203,9 +203,9 @@ namespace Licensing
 				EnsureNotClosed();
 				// A blank line or comment before any section moves Start to Preamble, which still
 				// refuses key and value lines.
-				if (wK5GbKE68v == WriterState.Start)
+				if (state == WriterState.Start)
 				{
-					wK5GbKE68v = WriterState.Preamble;
+					state = WriterState.Preamble;
 				}
 				WriteLine("");
 			}
@@ -213,14 +213,14 @@ namespace Licensing
 			public void WriteComment(string comment)
 			{
 				EnsureNotClosed();
-				if (wK5GbKE68v == WriterState.Start)
+				if (state == WriterState.Start)
 				{
-					wK5GbKE68v = WriterState.Preamble;
+					state = WriterState.Preamble;
 				}
 				// A null comment writes an empty line instead of a bare delimiter.
 				if (comment != null)
 				{
-					WriteLine(FiKGlxNeNU + LookupString(320) + comment);
+					WriteLine(commentDelimiter + LookupString(320) + comment);
 				}
 				else
 				{
@@ -237,16 +237,16 @@ namespace Licensing
 			{
 				// Dispose runs its body only once, so a second call never closes the writer or the
 				// stream again.
-				if (SjTGy3yROB)
+				if (disposed)
 				{
 					return;
 				}
-				tC2GsR7rMk.Close();
-				if (N3EGxuksZM != null)
+				writer.Close();
+				if (baseStream != null)
 				{
-					N3EGxuksZM.Close();
+					baseStream.Close();
 				}
-				SjTGy3yROB = true;
+				disposed = true;
 				if (disposing)
 				{
 					GC.SuppressFinalize(this);
@@ -255,7 +255,7 @@ namespace Licensing
 
 			private string FormatValue(string value)
 			{
-				if (pxvGGaSubb)
+				if (quoteValues)
 				{
 					// The quotes are added before Sanitize runs, so Sanitize sees them as part of
 					// the value.
@@ -267,7 +267,7 @@ namespace Licensing
 			private void EnsureInSection()
 			{
 				EnsureNotClosed();
-				switch (wK5GbKE68v)
+				switch (state)
 				{
 				case WriterState.Start:
 				case WriterState.Preamble:
@@ -279,7 +279,7 @@ namespace Licensing
 
 			private void EnsureNotClosed()
 			{
-				if (wK5GbKE68v == WriterState.Closed)
+				if (state == WriterState.Closed)
 				{
 					throw new InvalidOperationException(LookupString(3366));
 				}
@@ -293,17 +293,17 @@ namespace Licensing
 				{
 					return "";
 				}
-				return LookupString(320) + FiKGlxNeNU + LookupString(320) + comment;
+				return LookupString(320) + commentDelimiter + LookupString(320) + comment;
 			}
 
 			private void WriteIndented(string text)
 			{
-				tC2GsR7rMk.Write(WT8G3QokdN.ToString() + text);
+				writer.Write(indent.ToString() + text);
 			}
 
 			private void WriteLine(string text)
 			{
-				WriteIndented(text + YyNGUAFnTA);
+				WriteIndented(text + newLine);
 			}
 
 			private string Sanitize(string value)
@@ -313,7 +313,7 @@ namespace Licensing
 
 			internal static string LookupString(int id)
 			{
-				return (string)CryptoHost.Lookup.Get(id);
+				return Licensing2.AssemblyIntegrity.DecodeString(id);
 			}
 		}
 	}

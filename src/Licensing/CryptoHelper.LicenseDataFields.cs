@@ -33,7 +33,6 @@ internal sealed partial class OrderedDictionaryEnumerator : IDictionaryEnumerato
 		// The list is shared, not copied. Inserts or removals made during enumeration shift what
 		// later MoveNext calls return, and nothing detects it.
 		position = -1;
-		mfB1lCoGq9LjkTOvuiJ(this);
 		entries = list;
 	}
 

@@ -28,7 +28,7 @@ internal sealed partial class OrderedDictionary : IDictionary, ICollection, IEnu
 	[MethodImpl(MethodImplOptions.NoInlining)]
 	internal static object GetResourceString(int id)
 	{
-		return CryptoHost.Lookup.yLaqVAZqY(id);
+		return Licensing2.AssemblyIntegrity.DecodeString(id);
 	}
 
 	[MethodImpl(MethodImplOptions.NoInlining)]
@@ -103,7 +103,6 @@ internal sealed partial class OrderedDictionary : IDictionary, ICollection, IEnu
 		// DictionaryEntry items in insertion order. Every mutator below changes both.
 		lookupTable = new Hashtable();
 		orderList = new ArrayList();
-		cXaQYFo3AGwPjpek5HR(this);
 	}
 
 	public ICollection Values
@@ -163,13 +162,13 @@ internal sealed partial class OrderedDictionary : IDictionary, ICollection, IEnu
 	}
 	
 	[MethodImpl(MethodImplOptions.NoInlining)]
-	public void CopyTo2(DictionaryEntry[] array, int index)
+	public void CopyTo(DictionaryEntry[] array, int index)
 	{
         orderList.CopyTo(array, index);
 	}
 
 	[MethodImpl(MethodImplOptions.NoInlining)]
-	public void Insert2(int index, object key, object value)
+	public void Insert(int index, object key, object value)
 	{
 		// An index equal to Count appends, and only larger values are rejected here.
 		if (index > Count)
@@ -196,7 +195,7 @@ internal sealed partial class OrderedDictionary : IDictionary, ICollection, IEnu
 	}
 
 	[MethodImpl(MethodImplOptions.NoInlining)]
-	public void RemoveAt2(int index)
+	public void RemoveAt(int index)
 	{
 		if (index >= Count)
 		{
